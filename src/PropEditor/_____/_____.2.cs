@@ -97,12 +97,6 @@ namespace PropEditor.模型解析类
             {
                 mesh.normals = 法线数组;
             }
-            else
-            {
-                // This runs before triangles are assigned, so the mesh has no faces to build
-                // normals from at this point. This line has no effect on the result.
-                mesh.RecalculateNormals(); // 如果没有法线，则重新计算
-            }
 
             if (有UV)
             {
@@ -116,6 +110,10 @@ namespace PropEditor.模型解析类
                 三角形数组[i] = i;
             }
             mesh.triangles = 三角形数组;
+            if (!有法线)
+            {
+                mesh.RecalculateNormals(); // 如果没有法线，则重新计算
+            }
 
 
             mesh.RecalculateBounds(); // 重新计算边界

@@ -215,6 +215,7 @@ namespace PropEditor.配置文件生成类
             {
                 if (对象 != null)
                 {
+                    从数据库中删除服饰(对象);
                     UnityEngine.Object.Destroy(对象);
                 }
             }
@@ -325,11 +326,7 @@ namespace PropEditor.配置文件生成类
             {
                 if (旧对象 != null)
                 {
-                    PropItem propItem = 旧对象.GetComponent<PropItem>();
-                    if (propItem != null)
-                    {
-                        游戏内容工具.从数据库中删除对象(((CharacterItem)propItem).Entity.GUID, "m_characterProps");
-                    }
+                    从数据库中删除服饰(旧对象);
                     UnityEngine.Object.Destroy(旧对象);
                     记录调试($"🗑️ 删除旧游戏对象: {旧配置.服饰名称}");
                 }
@@ -337,6 +334,15 @@ namespace PropEditor.配置文件生成类
             }
 
             字典_配置ID对应服饰数据类.Remove(id键);
+        }
+
+        private static void 从数据库中删除服饰(GameObject 服饰对象)
+        {
+            PropItem propItem = 服饰对象.GetComponent<PropItem>();
+            if (propItem != null)
+            {
+                游戏内容工具.从数据库中删除对象(((CharacterItem)propItem).Entity.GUID, "m_characterProps");
+            }
         }
 
         private static string 保存配置到文件(服饰编辑器服饰数据容器 配置, string 文件夹路径)
@@ -945,6 +951,7 @@ namespace PropEditor.配置文件生成类
                 {
                     if (服饰对象 != null)
                     {
+                        从数据库中删除服饰(服饰对象);
                         UnityEngine.Object.Destroy(服饰对象);
                     }
                     字典_服饰名称对应游戏对象.Remove(配置.服饰名称);

@@ -117,9 +117,10 @@ namespace PropEditor.服饰编辑器配置文件1
                         
                         if (输出物品数据 != null)
                         {
-                            // The dropdown index is the mesh enum value, so the option order must
-                            // match 默认网格类型: cube, sphere, cylinder, capsule.
-                            输出物品数据.默认实例几何体下拉菜单.value = (int)全部默认网格[i].网格类型;
+                            // The shape dropdown lists cube, sphere, capsule, cylinder, so the last
+                            // two enum values swap places.
+                            默认网格类型 网格类型 = 全部默认网格[i].网格类型;
+                            输出物品数据.默认实例几何体下拉菜单.value = 网格类型 == 默认网格类型.柱体 ? 3 : 网格类型 == 默认网格类型.胶囊体 ? 2 : (int)网格类型;
                             变换配置器默认网格
                             (输出物品数据.缩放数据x,
                                 输出物品数据.缩放数据y,

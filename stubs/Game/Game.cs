@@ -42,7 +42,7 @@ public static class GameStandIn
     {
         var locator = new GameObject("ServiceLocator");
         locator.AddComponent<ServiceLocator>();
-        Object.DontDestroyOnLoad(locator);
+        UnityEngine.Object.DontDestroyOnLoad(locator);
         ServiceLocator.Register<ISaveLoaderService>(new SaveLoaderService());
     }
 

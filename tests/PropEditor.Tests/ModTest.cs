@@ -52,8 +52,11 @@ namespace PropEditor.Tests
         public const string Quad = "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nf 1 2 3 4\n";
 
         /// <summary>A private field, as the scene or the game sets it; a Type as owner means a static field.</summary>
-        static FieldInfo FieldInfo(object owner, string name) => (owner as Type ?? owner.GetType())
-            .GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+        static FieldInfo FieldInfo(object owner, string name)
+        {
+            for (Type t = owner as Type ?? owner.GetType(); ; t = t.BaseType)
+                if (t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public) is FieldInfo f) return f;
+        }
         public static T Field<T>(object owner, string name) => (T)FieldInfo(owner, name).GetValue(owner is Type ? null : owner);
         public static void Set(object owner, string name, object value) => FieldInfo(owner, name).SetValue(owner is Type ? null : owner, value);
 
@@ -100,7 +103,7 @@ namespace PropEditor.Tests
             public ui返回生成并创建服饰 Saver;
             public TMP_InputField Name, Category, Modid, Id;
             public TMP_Dropdown Gear;
-            public Transform Parts, Previews;
+            public Transform Parts, Previews, Total;
 
             public EditorScene()
             {
@@ -111,10 +114,19 @@ namespace PropEditor.Tests
                 Saver.保存按钮 = Make<Button>("保存", root);
                 Saver.重新加载按钮 = Make<Button>("重新加载", root);
                 Saver.状态提示文本 = Make<TextMeshProUGUI>("状态", root);
-                Reader.获取输入_服饰名称 = Name = Make<TMP_InputField>("名称", root);
-                Reader.获取输入_服饰所在分类名称 = Category = Make<TMP_InputField>("分类", root);
-                Reader.获取输入_服饰MOdid = Modid = Make<TMP_InputField>("Modid", root);
-                Reader.获取输入_服饰id = Id = Make<TMP_InputField>("id", root);
+                // The general inputs as 服饰配置选项 finds them: 总配置 > child 0 > 1 name, 3 category, 4 > 1 Modid, 2 id.
+                Total = new GameObject("总配置").transform;
+                Total.SetParent(root, false);
+                Transform basics = new GameObject("基本").transform, ids = new GameObject("ID组").transform;
+                basics.SetParent(Total, false);
+                new GameObject("标签").transform.SetParent(basics, false);
+                Reader.获取输入_服饰名称 = Name = Make<TMP_InputField>("名称", basics);
+                new GameObject("标签").transform.SetParent(basics, false);
+                Reader.获取输入_服饰所在分类名称 = Category = Make<TMP_InputField>("分类", basics);
+                ids.SetParent(basics, false);
+                new GameObject("标签").transform.SetParent(ids, false);
+                Reader.获取输入_服饰MOdid = Modid = Make<TMP_InputField>("Modid", ids);
+                Reader.获取输入_服饰id = Id = Make<TMP_InputField>("id", ids);
                 Reader.分类下拉菜单 = Gear = Dropdown("部位", root, "Neck", "Body", "Hips", "Arm", "Forearm", "Thigh", "Leg");
                 Parts = new GameObject("部件列表").transform;
                 Parts.SetParent(root, false);

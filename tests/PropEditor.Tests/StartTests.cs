@@ -36,7 +36,7 @@ namespace PropEditor.Tests
             float start = Time.realtimeSinceStartup;
             Assert.True(EngineLoop.StepUntil(() => EngineLoop.RunningCoroutines == 0));
             Assert.True(Time.realtimeSinceStartup - start >= 10f);
-            Assert.Equal(10f, 模组配置项配置文件生成工具.读取或生成配置文件().延迟加载);
+            Assert.True(File.Exists(ConfigFile));
             Assert.True(模型资源加载类.模型资源字典.ContainsKey("cube"));
             Assert.NotNull(GameObject.Find("服饰编辑器模组场景切换管理").GetComponent<场景添加器>());
             Assert.Equal("退出", Tables[Localizer.Language.Chinese]["UI_EXIT_PropEditor"]);

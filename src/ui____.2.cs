@@ -227,8 +227,6 @@ public class ui点击事件 :
             SetColor(longPressColor);
         }
         
-        // OnLongPress fires here and again at the first loop of ContinuousLongPress, so continuous
-        // mode raises it twice at once.
         OnLongPress?.Invoke();
         OnLongPressStart?.Invoke();
         
@@ -254,6 +252,7 @@ public class ui点击事件 :
     {
         // The loop ends after the next wait once the pointer is released; ResetState also stops
         // it.
+        yield return new WaitForSeconds(continuousInterval);
         while (isPointerDown && longPressTriggered)
         {
             OnLongPress?.Invoke();

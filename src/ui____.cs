@@ -58,11 +58,10 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
     void Update()
     {
         // 平滑移动到目标位置
-        if (smoothDrag && isDragging)
+        if (smoothDrag)
         {
-            // Only runs while dragging, so in smooth mode the panel stops wherever the lerp has
-            // reached when the drag ends. At smoothSpeed 10 and 60 fps each frame covers about a
-            // sixth of the remaining gap.
+            // Keeps easing after the drag ends, so the panel comes to rest at targetPosition. At
+            // smoothSpeed 10 and 60 fps each frame covers about a sixth of the remaining gap.
             rectTransform.anchoredPosition = Vector2.Lerp(
                 rectTransform.anchoredPosition, 
                 targetPosition, 
@@ -118,9 +117,8 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         // The delta is measured between successive pointer events in parent space, so the panel
         // keeps the same offset from the pointer as when the drag began.
         Vector2 delta = currentLocalPoint - dragStartPosition;
-        // In smooth mode this adds to the lagging displayed position, not to targetPosition, so
-        // the target trails the pointer when frames lag behind events.
-        Vector2 newPosition = rectTransform.anchoredPosition + delta;
+        // In smooth mode this adds to targetPosition, not to the lagging displayed position.
+        Vector2 newPosition = (smoothDrag ? targetPosition : rectTransform.anchoredPosition) + delta;
         
         // 应用边界限制
         newPosition = ApplyConstraints(newPosition);
@@ -151,8 +149,7 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         // 如果不是平滑拖拽，直接应用约束
         if (!smoothDrag)
         {
-            // In smooth mode no final clamp is applied here; Update also stops once isDragging is
-            // false.
+            // In smooth mode targetPosition was clamped in OnDrag and Update keeps easing to it.
             rectTransform.anchoredPosition = ApplyConstraints(rectTransform.anchoredPosition);
         }
         
@@ -203,8 +200,8 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         if (restrictWithinParent)
         {
             // 限制在父容器内
-            minBounds = -Vector2.Scale(panelSize, pivot) + padding;
-            maxBounds = parentSize - Vector2.Scale(panelSize, pivot) - padding;
+            minBounds = Vector2.Scale(panelSize, pivot) + padding;
+            maxBounds = parentSize - Vector2.Scale(panelSize, Vector2.one - pivot) - padding;
         }
         else if (restrictWithinCanvas && parentCanvas != null)
         {
@@ -212,8 +209,8 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
             Rect canvasRect = parentCanvas.GetComponent<RectTransform>().rect;
             // The canvas size is used with the same origin rule as the parent, so this only
             // matches the real canvas edges when the parent fills the canvas from its corner.
-            minBounds = -Vector2.Scale(panelSize, pivot) + padding;
-            maxBounds = canvasRect.size - Vector2.Scale(panelSize, pivot) - padding;
+            minBounds = Vector2.Scale(panelSize, pivot) + padding;
+            maxBounds = canvasRect.size - Vector2.Scale(panelSize, Vector2.one - pivot) - padding;
         }
         else
         {
@@ -379,10 +376,10 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         Vector2 panelSize = rectTransform.rect.size;
         
         // 计算到各边的距离
-        float distToLeft = Mathf.Abs(currentPos.x + panelSize.x * rectTransform.pivot.x);
-        float distToRight = Mathf.Abs(parentSize.x - (currentPos.x + panelSize.x * rectTransform.pivot.x));
-        float distToBottom = Mathf.Abs(parentSize.y - (currentPos.y + panelSize.y * rectTransform.pivot.y));
-        float distToTop = Mathf.Abs(currentPos.y + panelSize.y * rectTransform.pivot.y);
+        float distToLeft = Mathf.Abs(currentPos.x - panelSize.x * rectTransform.pivot.x);
+        float distToRight = Mathf.Abs(parentSize.x - (currentPos.x + panelSize.x * (1 - rectTransform.pivot.x)));
+        float distToBottom = Mathf.Abs(parentSize.y - (currentPos.y + panelSize.y * (1 - rectTransform.pivot.y)));
+        float distToTop = Mathf.Abs(currentPos.y - panelSize.y * rectTransform.pivot.y);
         
         // 找到最近的边缘
         float minDist = Mathf.Min(distToLeft, distToRight, distToBottom, distToTop);
@@ -393,22 +390,22 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         // from a side and a top or bottom edge snaps on both axes.
         if (Mathf.Approximately(minDist, distToLeft))
         {
-            edgePosition.x = -panelSize.x * rectTransform.pivot.x + padding.x;
+            edgePosition.x = panelSize.x * rectTransform.pivot.x + padding.x;
         }
         else if (Mathf.Approximately(minDist, distToRight))
         {
-            edgePosition.x = parentSize.x - panelSize.x * rectTransform.pivot.x - padding.x;
+            edgePosition.x = parentSize.x - panelSize.x * (1 - rectTransform.pivot.x) - padding.x;
         }
         
         // Top is the branch for small y here, so it places the panel at the low y bound, matching
         // the minimum used by ApplyConstraints.
         if (Mathf.Approximately(minDist, distToTop))
         {
-            edgePosition.y = -panelSize.y * rectTransform.pivot.y + padding.y;
+            edgePosition.y = panelSize.y * rectTransform.pivot.y + padding.y;
         }
         else if (Mathf.Approximately(minDist, distToBottom))
         {
-            edgePosition.y = parentSize.y - panelSize.y * rectTransform.pivot.y - padding.y;
+            edgePosition.y = parentSize.y - panelSize.y * (1 - rectTransform.pivot.y) - padding.y;
         }
         
         return edgePosition;

@@ -182,9 +182,11 @@ namespace PropEditor.Tests
             drag.OnBeginDrag(At(200, 200));
             drag.OnDrag(At(250, 220));
             Assert.Equal(new Vector2(250, 220), panel.anchoredPosition);
-            drag.OnDrag(At(2000, 220));
-            drag.OnEndDrag(At(2000, 220));
-            Assert.Equal(new Vector2(700, 220), panel.anchoredPosition);
+            drag.OnDrag(At(-2000, -2000));
+            Assert.Equal(new Vector2(100, 50), panel.anchoredPosition);
+            drag.OnDrag(At(2000, 2000));
+            drag.OnEndDrag(At(2000, 2000));
+            Assert.Equal(new Vector2(700, 550), panel.anchoredPosition);
 
             drag.ResetPosition();
             EngineLoop.Step(20);
@@ -198,15 +200,29 @@ namespace PropEditor.Tests
             EngineLoop.Step(20);
             Assert.Equal(new Vector2(400, 300), panel.anchoredPosition);
 
-            drag.SetPosition(new Vector2(150, 290));
+            drag.SetPosition(new Vector2(160, 300));
             drag.SnapToNearestEdge();
             EngineLoop.Step(20);
-            Assert.Equal(new Vector2(-100, 290), panel.anchoredPosition);
+            Assert.Equal(new Vector2(100, 300), panel.anchoredPosition);
+
+            Set(drag, "smoothDrag", true);
+            drag.SetPosition(new Vector2(400, 300));
+            drag.OnBeginDrag(At(400, 300));
+            drag.OnDrag(At(475, 300));
+            drag.OnDrag(At(550, 300));
+            drag.OnEndDrag(At(550, 300));
+            EngineLoop.Step(50);
+            Assert.True(Vector2.Distance(new Vector2(550, 300), panel.anchoredPosition) < 0.5f);
+
+            Set(drag, "smoothDrag", false);
+            panel.pivot = Vector2.zero;
+            drag.SetPosition(new Vector2(2000, 2000));
+            Assert.Equal(new Vector2(600, 500), panel.anchoredPosition);
 
             drag.SetDragEnabled(false);
             drag.OnBeginDrag(At(0, 0));
             drag.OnDrag(At(50, 50));
-            Assert.Equal(new Vector2(-100, 290), panel.anchoredPosition);
+            Assert.Equal(new Vector2(600, 500), panel.anchoredPosition);
         }
 
         [Fact]
@@ -247,11 +263,13 @@ namespace PropEditor.Tests
 
             Set(click, "continuousLongPress", true);
             click.OnPointerDown(e);
-            EngineLoop.Step(45 + 25);
+            EngineLoop.StepUntil(() => held > 1);
+            Assert.Equal(2, held);
+            EngineLoop.Step(5 * 4);
             int repeated = held;
             click.OnPointerUp(e);
             EngineLoop.Step(25);
-            Assert.True(repeated >= 1 + 2 + 4);
+            Assert.Equal(2 + 4, repeated);
             Assert.Equal(repeated, held);
         }
     }

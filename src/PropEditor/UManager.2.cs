@@ -348,7 +348,7 @@ namespace PropEditor
             int 总三角面数 = 0;
             int 子物体数 = 0;
 
-            MeshFilter[] meshFilters = 模型.GetComponentsInChildren<MeshFilter>();
+            MeshFilter[] meshFilters = 模型.GetComponentsInChildren<MeshFilter>(true);
             foreach (var mf in meshFilters)
             {
                 if (mf.sharedMesh != null)

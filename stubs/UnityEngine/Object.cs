@@ -107,7 +107,7 @@ namespace UnityEngine
         {
             var found = new List<T>(GetComponents<T>());
             foreach (Transform child in transform)
-                if (includeInactive || child.gameObject.activeSelf)
+                if (includeInactive || child.gameObject.activeInHierarchy)
                     found.AddRange(child.gameObject.GetComponentsInChildren<T>(includeInactive));
             return found.ToArray();
         }

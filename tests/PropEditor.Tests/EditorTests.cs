@@ -127,7 +127,9 @@ namespace PropEditor.Tests
         [Fact]
         public void J9_loading_a_saved_item_fills_the_editor_and_rebuilds_its_parts()
         {
-            服饰编辑器配置文件生成.保存配置(Item("帽子", 5, 7,
+            WriteModel("brim.obj", Quad);
+            模型资源加载类.重新加载();
+            服饰编辑器配置文件生成.保存配置(Item("帽子", 5, 7, new 服饰包含自定义网格数据 { 模型名称 = "brim", 缩放数据 = Vector3.one },
                 new 服饰包含默认网格实例数据 { 网格类型 = 默认网格类型.胶囊体, 位置数据 = new Vector3(0, 1, 0), 缩放数据 = Vector3.one },
                 new 服饰包含默认网格实例数据 { 网格类型 = 默认网格类型.柱体, 缩放数据 = Vector3.one }));
             var ed = new EditorScene();
@@ -145,11 +147,16 @@ namespace PropEditor.Tests
             Assert.Equal("帽子", listed.GetComponentInChildren<TextMeshProUGUI>().text);
             listed.GetComponent<ui点击事件>().OnPointerClick(new PointerEventData());
             Assert.Equal(("帽子", "Hats", "5", "7"), (ed.Name.text, ed.Category.text, ed.Modid.text, ed.Id.text));
-            Assert.Equal("添加按钮", ed.Parts.GetChild(2).name);
-            EngineLoop.Step(6);
+            Assert.Equal("添加按钮", ed.Parts.GetChild(3).name);
+            EngineLoop.Step(8);
 
-            Assert.Equal(new[] { "Capsule", "Cylinder" }, Previews(ed));
+            Assert.Equal(new[] { "Capsule", "Cylinder", "brim(Clone)" }, Previews(ed));
             Assert.Equal(new Vector3(0, 1, 0), ed.Previews.GetChild(0).localPosition);
+            foreach (var entry in ed.Parts.GetComponentsInChildren<实例化服饰数据核心类>()) UnityEngine.Object.Destroy(entry.gameObject);
+            EngineLoop.Step();
+            listed.GetComponent<ui点击事件>().OnPointerClick(new PointerEventData());
+            EngineLoop.Step(8);
+            Assert.Equal(new[] { "Capsule", "Cylinder", "brim(Clone)" }, Previews(ed));
             ed.Saver.保存按钮.onClick.Invoke();
             Assert.Equal(new[] { 默认网格类型.胶囊体, 默认网格类型.柱体 }, 服饰编辑器配置文件生成.查询配置(5, 7).默认网格实例数据.Select(p => p.网格类型));
         }

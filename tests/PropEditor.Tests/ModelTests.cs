@@ -22,7 +22,8 @@ namespace PropEditor.Tests
             Assert.Equal(new[] { "a", "a_1" }, 模型资源加载类.所有模型名称.OrderBy(n => n));
             Assert.False(模型资源加载类.获取模型("a", false).activeSelf);
             Assert.True(模型资源加载类.尝试获取模型("a_1", out _, false));
-            Assert.Contains("总三角面数: 2", 模型资源加载类.获取模型信息("a"));
+            Assert.Null(模型资源加载类.获取模型("a", false).GetComponentInChildren<MeshFilter>());
+            Assert.Contains("子物体数: 1\n总顶点数: 6\n总三角面数: 2", 模型资源加载类.获取模型信息("a"));
 
             var parent = new GameObject("父").transform;
             GameObject clone = 模型资源加载类.获取模型克隆("a", parent, new Vector3(1, 2, 3), null, new Vector3(2, 2, 2));
@@ -100,7 +101,7 @@ namespace PropEditor.Tests
             Directory.CreateDirectory(ModelFolder);
             File.WriteAllBytes(Path.Combine(ModelFolder, "skin.png"), png);
             WriteModel("hat.mtl", "newmtl red\nKd 1 0 0\nKs 0.5 0.5 0.5\nNs 250\nd 0.5\nmap_Kd skin.png\nbump skin.png\n" +
-                                  "newmtl glass\nKa 0 0 1\nTr 0.25\nnewmtl solid\nd 1\n");
+                                  "newmtl glass\nKa 0 0 1\nTr 0.25\nnewmtl solid\nd 1\nnewmtl haze\nd 0.4\nKd 0.3 0.3 0.3\n");
             WriteModel("hat.obj", "mtllib hat.mtl\nv 0 0 0\nv 1 0 0\nv 0 1 0\nusemtl red\nf 1 2 3\nusemtl glass\nf 1 2 3\nusemtl solid\nf 1 2 3\n");
 
             var result = new OBJ模型解析类().解析模型(Path.Combine(ModelFolder, "hat.obj"));
@@ -116,6 +117,7 @@ namespace PropEditor.Tests
             Assert.True(red.IsKeywordEnabled("_NORMALMAP"));
             Assert.Equal(new Color(0, 0, 1, 0.75f).ToString(), glass.color.ToString());
             Assert.Equal(2000, solid.renderQueue);
+            Assert.Equal(new Color(0.3f, 0.3f, 0.3f, 0.4f).ToString(), result.材质字典["haze"].color.ToString());
             Assert.Same(red, result.游戏物体.transform.Find("red").GetComponent<MeshRenderer>().sharedMaterial);
         }
     }

@@ -175,7 +175,7 @@ namespace PropEditor.模型解析类
                         break;
 
                     // Ka and Kd both write to _Color, so whichever of them appears later in the
-                    // file wins.
+                    // file wins; both keep the alpha already set.
                     case "Ka": // 环境色
                         if (当前材质 != null && 标记.Length >= 4)
                         {
@@ -185,7 +185,7 @@ namespace PropEditor.模型解析类
                             float r = float.Parse(标记[1]);
                             float g = float.Parse(标记[2]);
                             float b = float.Parse(标记[3]);
-                            当前材质.SetColor("_Color", new Color(r, g, b));
+                            当前材质.SetColor("_Color", new Color(r, g, b, 当前材质.GetColor("_Color").a));
                         }
                         break;
 
@@ -195,7 +195,7 @@ namespace PropEditor.模型解析类
                             float r = float.Parse(标记[1]);
                             float g = float.Parse(标记[2]);
                             float b = float.Parse(标记[3]);
-                            当前材质.SetColor("_Color", new Color(r, g, b));
+                            当前材质.SetColor("_Color", new Color(r, g, b, 当前材质.GetColor("_Color").a));
                         }
                         break;
 
@@ -227,8 +227,7 @@ namespace PropEditor.模型解析类
                         if (当前材质 != null && 标记.Length >= 2)
                         {
                             float 透明度 = float.Parse(标记[1]);
-                            // Example: Tr 0.2 gives an alpha of 0.8. This reads _Color at this
-                            // point, so a Kd that comes later will reset the alpha to 1.
+                            // Example: Tr 0.2 gives an alpha of 0.8.
                             if (命令 == "Tr") 透明度 = 1f - 透明度; // Tr 与 d 互补
                             Color 当前颜色 = 当前材质.GetColor("_Color");
                             当前颜色.a = 透明度;

@@ -92,6 +92,7 @@ namespace PropEditor.服饰编辑器配置文件1
                 string 服饰名称 = 对应配置.服饰名称;
                 string Modid = 对应配置.此服饰id.Modid.ToString();
                 string id = 对应配置.此服饰id.id.ToString();
+                全部核心.Clear();
                 
                 // 更新基本信息输入框
                 TMP_InputField 生成物品名 = 指定总配置.GetChild(0).GetChild(1).GetComponent<TMP_InputField>();
@@ -138,9 +139,8 @@ namespace PropEditor.服饰编辑器配置文件1
                         // sits outside the null check, so a template without the core component
                         // throws here.
                         输出物品数据.手动切换模式并更新实例(1);
-                        // These parts are kept so the coroutine can refresh them; the list is
-                        // never cleared, so loading a second time also refreshes parts from the
-                        // earlier load.
+                        // These parts are kept so the coroutine can refresh them; each load
+                        // starts the list afresh.
                         全部核心.Add(输出物品数据);
                     }
                 }

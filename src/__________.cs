@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using PropEditor; // 以便直接访问模型资源加载类
 using TMPro;
 using UnityEngine;
@@ -365,9 +366,9 @@ public class 实例化服饰数据核心类 : MonoBehaviour
         if (string.IsNullOrEmpty(text))
             return defaultValue;
 
-        // TryParse uses the current culture. "abc" gives the default, and "1.5" parses only where
-        // '.' is that culture's decimal separator.
-        if (float.TryParse(text, out float result))
+        // "1.5" and "1,5" read the same whatever the locale, as in 限制写入浮点数; "abc" gives the
+        // default.
+        if (float.TryParse(text.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out float result))
             return result;
 
         return defaultValue;
@@ -662,20 +663,20 @@ public class 实例化服饰数据核心类 : MonoBehaviour
     }
 
     /// <summary>
-    /// Removal from the editor list happens only while an instance still exists.
+    /// Leaves the editor list whether or not an instance still exists.
     /// </summary>
     void OnDestroy()
     {
+        var 实体 =
+        transform.root.GetComponent<PropEditor.服饰编辑器配置文件1.ui获取并生成对应配置>();
+
+        if (实体)
+        {
+            实体.所有核心数据.Remove(this);
+        }
+
         if (实例引用 != null)
         {
-            var 实体 =
-            transform.root.GetComponent<PropEditor.服饰编辑器配置文件1.ui获取并生成对应配置>();
-
-            if (实体)
-            {
-                实体.所有核心数据.Remove(this);
-            }
-
             Destroy(实例引用.gameObject);
             实例引用 = null;
         }

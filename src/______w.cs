@@ -118,6 +118,8 @@ public class 物体切换状态w : MonoBehaviour
         }
         else
         {
+            // 恢复动画关闭时压扁的高度
+            if (使用动画效果 && 目标RectTransform != null) 目标RectTransform.localScale = Vector3.one;
             targetObject.SetActive(isOpen);
         }
     }

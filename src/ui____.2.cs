@@ -99,7 +99,8 @@ public class ui点击事件 :
         {
             pressTimer += Time.deltaTime;
             
-            if (pressTimer >= longPressTime)
+            // With triggerLongPressOnUp the long press fires on release instead.
+            if (pressTimer >= longPressTime && !triggerLongPressOnUp)
             {
                 TriggerLongPress();
             }
@@ -180,8 +181,6 @@ public class ui点击事件 :
     private void HandleSingleClick()
     {
         PlaySound(clickSound);
-        // The feedback coroutine captures the current colour, so a click during another flash can
-        // restore the flash colour rather than normalColor.
         StartCoroutine(ClickFeedback());
         OnSingleClick?.Invoke();
         
@@ -265,7 +264,8 @@ public class ui点击事件 :
     {
         if (!provideVisualFeedback) yield break;
         
-        Color originalColor = GetCurrentColor();
+        // normalColor, not the current colour: a second click during the flash would keep the grey.
+        Color originalColor = normalColor;
         SetColor(new Color(0.7f, 0.7f, 0.7f, 1f));
         yield return new WaitForSeconds(0.1f);
         SetColor(originalColor);

@@ -217,9 +217,11 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
             return position;
         }
         
-        // 应用约束
-        result.x = Mathf.Clamp(result.x, minBounds.x, maxBounds.x);
-        result.y = Mathf.Clamp(result.y, minBounds.y, maxBounds.y);
+        // The bounds above are measured from the parent's lower-left corner; anchoredPosition is
+        // measured from the anchor, so they are shifted by the anchor's place in the parent.
+        Vector2 anchorOffset = Vector2.Scale(parentSize, rectTransform.anchorMin);
+        result.x = Mathf.Clamp(result.x, minBounds.x - anchorOffset.x, maxBounds.x - anchorOffset.x);
+        result.y = Mathf.Clamp(result.y, minBounds.y - anchorOffset.y, maxBounds.y - anchorOffset.y);
         
         return result;
     }
@@ -254,7 +256,7 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         Vector2 targetPosition = originalPosition;
         
         // 如果需要吸附到最近边缘
-        if (snapToNearestEdge && !useAnimation)
+        if (snapToNearestEdge)
         {
             targetPosition = GetNearestEdgePosition();
         }
@@ -323,9 +325,8 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         RectTransform parentRect = rectTransform.parent as RectTransform;
         if (parentRect != null)
         {
-            // Half the parent size equals the centre only under the lower-left origin assumed by
-            // ApplyConstraints.
-            Vector2 centerPosition = parentRect.rect.size * 0.5f;
+            // The parent's centre, measured from the panel's anchor.
+            Vector2 centerPosition = Vector2.Scale(parentRect.rect.size, Vector2.one * 0.5f - rectTransform.anchorMin);
             centerPosition = ApplyConstraints(centerPosition);
             
             // Neither this nor SnapToNearestEdge checks activeInHierarchy or the useAnimation
@@ -371,7 +372,9 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         RectTransform parentRect = rectTransform.parent as RectTransform;
         if (parentRect == null) return originalPosition;
         
-        Vector2 currentPos = rectTransform.anchoredPosition;
+        // Measured from the parent's lower-left corner, as the edges below are.
+        Vector2 anchorOffset = Vector2.Scale(parentRect.rect.size, rectTransform.anchorMin);
+        Vector2 currentPos = rectTransform.anchoredPosition + anchorOffset;
         Vector2 parentSize = parentRect.rect.size;
         Vector2 panelSize = rectTransform.rect.size;
         
@@ -408,7 +411,7 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
             edgePosition.y = parentSize.y - panelSize.y * (1 - rectTransform.pivot.y) - padding.y;
         }
         
-        return edgePosition;
+        return edgePosition - anchorOffset;
     }
     
     /// <summary>

@@ -16,7 +16,7 @@ namespace PropEditor
             if (配置文件 != null)
             {
                 // Nothing loads when the config cannot be read or created; the configured delay
-                // runs only after all setup, at the end of the coroutine.
+                // holds back the loading once the game is ready.
                 StartCoroutine(call(配置文件.延迟加载));
             }
         }
@@ -33,6 +33,8 @@ namespace PropEditor
             // rely on the game being ready.
             yield return new WaitUntil(() => FindObjectOfType<ServiceLocator>() != null);
             yield return new WaitUntil(() => ServiceLocator.GetService<ISaveLoaderService>() != null);
+
+            yield return new WaitForSecondsRealtime(time);
 
             int j = 模型资源加载类.初始化(true);
 
@@ -59,9 +61,6 @@ namespace PropEditor
             }
 
             配置文件生成类.服饰编辑器配置文件生成.初始化();
-
-
-            yield return new WaitForSecondsRealtime(time);
 
 
         }

@@ -12,7 +12,20 @@ namespace UnityEngine
         Vector2[] m_Uv = new Vector2[0];
         int[] m_Triangles = new int[0];
 
-        public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])value.Clone(); }
+        public Rendering.IndexFormat indexFormat { get; set; }
+        public Vector3[] vertices
+        {
+            get => (Vector3[])m_Vertices.Clone();
+            set
+            {
+                if (value.Length > 65535 && indexFormat == Rendering.IndexFormat.UInt16)
+                {
+                    Debug.LogError("Mesh.vertices is too large for a 16-bit index format.");
+                    return;
+                }
+                m_Vertices = (Vector3[])value.Clone();
+            }
+        }
         public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = (Vector3[])value.Clone(); }
         public Vector2[] uv { get => (Vector2[])m_Uv.Clone(); set => m_Uv = (Vector2[])value.Clone(); }
         public Vector4[] tangents { get; private set; } = new Vector4[0];
@@ -189,4 +202,5 @@ namespace UnityEngine
 namespace UnityEngine.Rendering
 {
     public enum BlendMode { Zero = 0, One = 1, SrcAlpha = 5, OneMinusSrcAlpha = 10 }
+    public enum IndexFormat { UInt16 = 0, UInt32 = 1 }
 }

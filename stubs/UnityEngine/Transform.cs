@@ -106,10 +106,15 @@ namespace UnityEngine
         [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
         public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
+        // One anchor point (anchorMin = anchorMax), the parent's centre unless set; anchoredPosition is the
+        // pivot's offset from it.
+        [SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
+        Vector2 Anchor => parent_ is RectTransform p ? new Vector2(p.rect.x, p.rect.y) + Vector2.Scale(p.rect.size, m_AnchorMin) : Vector2.zero;
         public Vector2 anchoredPosition
         {
-            get => new Vector2(localPosition_.x, localPosition_.y);
-            set => localPosition_ = new Vector3(value.x, value.y, localPosition_.z);
+            get => new Vector2(localPosition_.x, localPosition_.y) - Anchor;
+            set { Vector2 at = value + Anchor; localPosition_ = new Vector3(at.x, at.y, localPosition_.z); }
         }
         public Rect rect => new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
     }

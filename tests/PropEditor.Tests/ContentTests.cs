@@ -43,6 +43,8 @@ namespace PropEditor.Tests
                 Assert.Equal(default, source.Entity.GUID);
             }
             Assert.Equal(228472308, 便携添加工具.MYmodid);
+            Assert.Null(获取工具.获取原版内容游戏物品("m_characterProps", new DatabaseID(-3, 1)));
+            Assert.Null(获取工具.获取原版内容游戏物品("m_none", new DatabaseID(-3, 228472303)));
 
             var twin = new GameObject("同号").AddComponent<PropItem>();
             twin.Entity.GUID = new DatabaseID(-3, 228472304);

@@ -26,16 +26,16 @@ namespace PropEditor.Tests
             (ed.Name.text, ed.Category.text, ed.Modid.text, ed.Id.text, ed.Gear.value) = ("帽子", "Hats", "9", "4", 3);
             shape.指定下拉菜单.value = 1;
             shape.默认实例几何体下拉菜单.value = 2;
-            EditorScene.Fill(shape, 1, 1, 1, 0, 2, 0, 0, 0, 0);
+            EditorScene.Fill(shape, 1, 1, 1, 0, 2.5f, 0, 0, 0, 0);
             model.指定下拉菜单.value = 2;
             model.模型名称输入类.text = "brim";
 
-            ed.Saver.保存按钮.onClick.Invoke();
+            WithCommaCulture(() => ed.Saver.保存按钮.onClick.Invoke());
             Assert.StartsWith("✅ 配置保存成功: 帽子 (Modid:9, id:4)", ed.Saver.状态提示文本.text);
             GameObject item = Props[new DatabaseID(9, 4)];
             Assert.Equal(GearType.ARM, Field<GearType>(item.GetComponent<PropItem>(), "m_gearType"));
             Assert.Equal(new[] { "默认网格_1_胶囊体", "自定义模型_1_brim" }, item.transform.Find("网格容器").Cast<Transform>().Select(t => t.name));
-            Assert.Equal(new Vector3(0, 2, 0), item.transform.Find("网格容器/默认网格_1_胶囊体").localPosition);
+            Assert.Equal(new Vector3(0, 2.5f, 0), item.transform.Find("网格容器/默认网格_1_胶囊体").localPosition);
 
             ed.Saver.保存按钮.onClick.Invoke();
             Assert.StartsWith("✅ 配置已覆盖更新: 帽子", ed.Saver.状态提示文本.text);
@@ -99,11 +99,14 @@ namespace PropEditor.Tests
 
             entry.指定下拉菜单.value = 1;
             Assert.Equal(new[] { "Cube" }, Previews(ed));
-            EditorScene.Fill(entry, 2, 2, 2, 1, 0, 0, 0, 45, 0);
-            entry.默认实例几何体下拉菜单.value = 3;
-            EngineLoop.Step();
+            WithCommaCulture(() =>
+            {
+                EditorScene.Fill(entry, 2, 2, 2, 1.5f, 0, 0, 0, 45, 0);
+                entry.默认实例几何体下拉菜单.value = 3;
+                EngineLoop.Step();
+            });
             Transform cylinder = ed.Previews.Cast<Transform>().Single();
-            Assert.Equal(("Cylinder", new Vector3(2, 2, 2), new Vector3(1, 0, 0)), (cylinder.name, cylinder.localScale, cylinder.localPosition));
+            Assert.Equal(("Cylinder", new Vector3(2, 2, 2), new Vector3(1.5f, 0, 0)), (cylinder.name, cylinder.localScale, cylinder.localPosition));
             Assert.Equal(45f, cylinder.localEulerAngles.y, 3);
 
             EndEdit(entry.模型名称输入类, "brim");
@@ -112,7 +115,7 @@ namespace PropEditor.Tests
             Assert.Equal(new[] { "brim(Clone)" }, Previews(ed));
             EndEdit(entry.模型名称输入类, "bow");
             EngineLoop.Step();
-            Assert.Equal(new Vector3(1, 0, 0), ed.Previews.Cast<Transform>().Single(t => t.name == "bow(Clone)").localPosition);
+            Assert.Equal(new Vector3(1.5f, 0, 0), ed.Previews.Cast<Transform>().Single(t => t.name == "bow(Clone)").localPosition);
 
             entry.指定下拉菜单.value = 0;
             EngineLoop.Step();
@@ -121,6 +124,7 @@ namespace PropEditor.Tests
             entry.删除这个ui();
             EngineLoop.Step();
             Assert.Empty(Previews(ed));
+            Assert.Empty(ed.Reader.所有核心数据);
             Assert.True(entry == null);
         }
 

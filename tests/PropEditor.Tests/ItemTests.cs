@@ -58,6 +58,16 @@ namespace PropEditor.Tests
             Assert.Equal("新帽", 服饰编辑器配置文件生成.查询配置(5, 7).服饰名称);
             Assert.Null(服饰编辑器配置文件生成.查询配置("旧帽"));
             Assert.Equal(new[] { "新帽" }, 服饰编辑器配置文件生成.获取所有服饰名称());
+
+            // A save before 初始化 still finds the item already on disk.
+            string saved = File.ReadAllText(path);
+            服饰编辑器配置文件生成.删除所有配置();
+            File.WriteAllText(path, saved);
+            Set(typeof(服饰编辑器配置文件生成), "已初始化", false);
+            服饰编辑器配置文件生成.保存配置(Item("三帽", 5, 7));
+            EngineLoop.Step();
+            Assert.Equal(new[] { "三帽_5_7.json" }, Directory.GetFiles(ItemFolder).Select(Path.GetFileName));
+            Assert.Same(服饰编辑器配置文件生成.获取服饰对象("三帽"), Props[new DatabaseID(5, 7)]);
         }
 
         [Fact]

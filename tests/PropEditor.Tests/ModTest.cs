@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -59,6 +60,15 @@ namespace PropEditor.Tests
         }
         public static T Field<T>(object owner, string name) => (T)FieldInfo(owner, name).GetValue(owner is Type ? null : owner);
         public static void Set(object owner, string name, object value) => FieldInfo(owner, name).SetValue(owner is Type ? null : owner, value);
+
+        /// <summary>Runs the steps as on a machine whose culture writes decimals with a comma.</summary>
+        public static void WithCommaCulture(Action steps)
+        {
+            CultureInfo before = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { steps(); }
+            finally { CultureInfo.CurrentCulture = before; }
+        }
 
         public static Dictionary<DatabaseID, GameObject> Props =>
             Field<Dictionary<DatabaseID, GameObject>>(DM.ContentDatabase.Instance().LandfallContentDatabase, "m_characterProps");

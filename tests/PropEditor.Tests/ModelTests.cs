@@ -76,6 +76,10 @@ namespace PropEditor.Tests
             Assert.Equal(new[] { new Vector3(0, 0, 0), new Vector3(1, 1, 0), new Vector3(0, 1, 0) }, result.网格列表[0].网格.vertices.Skip(3).Take(3));
             Assert.Equal(5, result.三角面总数);
             Assert.Equal(new[] { "body", "trim", "red" }, result.游戏物体.GetComponentsInChildren<MeshFilter>().Select(f => f.name));
+
+            // 21846 triangles give 65538 corners, past what 16-bit indices reach.
+            Mesh large = Parse("v 0 0 0\nv 1 0 0\nv 0 1 0\n" + string.Concat(Enumerable.Repeat("f 1 2 3\n", 21846))).网格列表.Single().网格;
+            Assert.Equal((65538, 65538), (large.vertexCount, large.triangles.Length));
         }
 
         [Fact]
@@ -104,7 +108,8 @@ namespace PropEditor.Tests
                                   "newmtl glass\nKa 0 0 1\nTr 0.25\nnewmtl solid\nd 1\nnewmtl haze\nd 0.4\nKd 0.3 0.3 0.3\n");
             WriteModel("hat.obj", "mtllib hat.mtl\nv 0 0 0\nv 1 0 0\nv 0 1 0\nusemtl red\nf 1 2 3\nusemtl glass\nf 1 2 3\nusemtl solid\nf 1 2 3\n");
 
-            var result = new OBJ模型解析类().解析模型(Path.Combine(ModelFolder, "hat.obj"));
+            OBJ解析结果 result = null;
+            WithCommaCulture(() => result = new OBJ模型解析类().解析模型(Path.Combine(ModelFolder, "hat.obj")));
             Material red = result.材质字典["red"], glass = result.材质字典["glass"], solid = result.材质字典["solid"];
             Assert.Equal(new Color(1, 0, 0, 0.5f).ToString(), red.color.ToString());
             Assert.Equal(new Color(0.5f, 0.5f, 0.5f).ToString(), red.GetColor("_SpecColor").ToString());

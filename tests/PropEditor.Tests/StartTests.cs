@@ -34,6 +34,8 @@ namespace PropEditor.Tests
 
             GameStandIn.RegisterServices();
             float start = Time.realtimeSinceStartup;
+            EngineLoop.StepUntil(() => Time.realtimeSinceStartup - start >= 9f);
+            Assert.False(Props.ContainsKey(new DatabaseID(5, 7)) || GameObject.Find("服饰编辑器模组场景切换管理"));
             Assert.True(EngineLoop.StepUntil(() => EngineLoop.RunningCoroutines == 0));
             Assert.True(Time.realtimeSinceStartup - start >= 10f);
             Assert.True(File.Exists(ConfigFile));

@@ -137,6 +137,7 @@ namespace PropEditor.Tests
 
                 second.重置状态();
                 Assert.True(panel.gameObject.activeSelf);
+                Assert.Equal(1f, panel.localScale.y);
                 Assert.Equal(1, PlayerPrefs.GetInt(key));
             }
             finally
@@ -174,6 +175,7 @@ namespace PropEditor.Tests
         {
             RectTransform canvas = Rect("画布", new Vector2(800, 600), Vector2.zero);
             RectTransform panel = Rect("面板", new Vector2(200, 100), new Vector2(0.5f, 0.5f), canvas);
+            panel.anchorMin = Vector2.zero;
             panel.anchoredPosition = new Vector2(200, 200);
             var drag = panel.gameObject.AddComponent<ui推拽脚本>();
             EngineLoop.Step();
@@ -223,12 +225,25 @@ namespace PropEditor.Tests
             drag.OnBeginDrag(At(0, 0));
             drag.OnDrag(At(50, 50));
             Assert.Equal(new Vector2(600, 500), panel.anchoredPosition);
+
+            // Anchored at the parent's centre, as panels usually are.
+            RectTransform centred = Rect("居中面板", new Vector2(200, 100), new Vector2(0.5f, 0.5f), canvas);
+            var fromCentre = centred.gameObject.AddComponent<ui推拽脚本>();
+            EngineLoop.Step();
+            fromCentre.SetPosition(new Vector2(-240, 0));
+            fromCentre.SnapToNearestEdge();
+            EngineLoop.Step(20);
+            Assert.Equal(new Vector2(-300, 0), centred.anchoredPosition);
+            fromCentre.ResetToCenter();
+            EngineLoop.Step(20);
+            Assert.Equal(Vector2.zero, centred.anchoredPosition);
         }
 
         [Fact]
         public void J17_clicks_double_clicks_and_long_presses()
         {
             var click = Make<ui点击事件>("按钮");
+            Image image = click.gameObject.AddComponent<Image>();
             int single = 0, twice = 0, held = 0, heldStart = 0, heldEnd = 0;
             click.OnSingleClick.AddListener(() => single++);
             click.OnDoubleClick.AddListener(() => twice++);
@@ -238,7 +253,10 @@ namespace PropEditor.Tests
             EngineLoop.Step();
             var e = new PointerEventData();
             click.OnPointerClick(e);
-            Assert.Equal(1, single);
+            click.OnPointerClick(e);
+            Assert.Equal(2, single);
+            EngineLoop.Step(10);
+            Assert.Equal(Color.white.ToString(), image.color.ToString());
 
             click.SetClickMode(ClickMode.DoubleClick);
             click.OnPointerClick(e);
@@ -254,22 +272,30 @@ namespace PropEditor.Tests
             EngineLoop.Step(5);
             click.OnPointerUp(e);
             click.OnPointerClick(e);
-            Assert.Equal((2, 0), (single, held));
+            Assert.Equal((3, 0), (single, held));
             click.OnPointerDown(e);
             EngineLoop.Step(45);
             click.OnPointerUp(e);
             click.OnPointerClick(e);
-            Assert.Equal((2, 1, 1, 1), (single, held, heldStart, heldEnd));
+            Assert.Equal((3, 1, 1, 1), (single, held, heldStart, heldEnd));
+
+            Set(click, "triggerLongPressOnUp", true);
+            click.OnPointerDown(e);
+            EngineLoop.Step(45);
+            Assert.Equal(1, held);
+            click.OnPointerUp(e);
+            Assert.Equal((2, 2), (held, heldEnd));
+            Set(click, "triggerLongPressOnUp", false);
 
             Set(click, "continuousLongPress", true);
             click.OnPointerDown(e);
-            EngineLoop.StepUntil(() => held > 1);
-            Assert.Equal(2, held);
+            EngineLoop.StepUntil(() => held > 2);
+            Assert.Equal(3, held);
             EngineLoop.Step(5 * 4);
             int repeated = held;
             click.OnPointerUp(e);
             EngineLoop.Step(25);
-            Assert.Equal(2 + 4, repeated);
+            Assert.Equal(3 + 4, repeated);
             Assert.Equal(repeated, held);
         }
     }

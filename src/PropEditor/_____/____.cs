@@ -44,9 +44,8 @@ namespace PropEditor.物品添加类
         public static GameObject 获取原版内容游戏物品(string 字典名, DatabaseID id)
         {
             var 字典 = 获取字典<GameObject>(字典名);
-            // The indexer throws KeyNotFoundException for a missing ID, unlike the TryGetValue
-            // lookups used elsewhere.
-            return 字典[id];
+            // A missing table or ID gives null, as the TryGetValue lookups used elsewhere.
+            return 字典 != null && 字典.TryGetValue(id, out GameObject 物品) ? 物品 : null;
         }
     }
 }

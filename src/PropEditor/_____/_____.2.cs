@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using System.Linq; 
@@ -91,7 +92,9 @@ namespace PropEditor.模型解析类
             }
 
             // Vertices have to be assigned before normals, UVs and triangles, because Unity checks
-            // that those arrays have the same length as the vertex array.
+            // that those arrays have the same length as the vertex array. Over 65535 vertices the
+            // 16-bit default index format cannot address them, so 32-bit indices are used.
+            if (顶点数组.Length > 65535) mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
             mesh.vertices = 顶点数组;
             if (有法线)
             {
@@ -179,12 +182,12 @@ namespace PropEditor.模型解析类
                     case "Ka": // 环境色
                         if (当前材质 != null && 标记.Length >= 4)
                         {
-                            // float.Parse uses the current culture and throws on a malformed
-                            // number. Any exception ends the whole load, because nothing here
-                            // catches it.
-                            float r = float.Parse(标记[1]);
-                            float g = float.Parse(标记[2]);
-                            float b = float.Parse(标记[3]);
+                            // Numbers are read with a decimal point whatever the locale. A malformed
+                            // number throws, and any exception ends the whole load, because nothing
+                            // here catches it.
+                            float r = float.Parse(标记[1], CultureInfo.InvariantCulture);
+                            float g = float.Parse(标记[2], CultureInfo.InvariantCulture);
+                            float b = float.Parse(标记[3], CultureInfo.InvariantCulture);
                             当前材质.SetColor("_Color", new Color(r, g, b, 当前材质.GetColor("_Color").a));
                         }
                         break;
@@ -192,9 +195,9 @@ namespace PropEditor.模型解析类
                     case "Kd": // 漫反射色
                         if (当前材质 != null && 标记.Length >= 4)
                         {
-                            float r = float.Parse(标记[1]);
-                            float g = float.Parse(标记[2]);
-                            float b = float.Parse(标记[3]);
+                            float r = float.Parse(标记[1], CultureInfo.InvariantCulture);
+                            float g = float.Parse(标记[2], CultureInfo.InvariantCulture);
+                            float b = float.Parse(标记[3], CultureInfo.InvariantCulture);
                             当前材质.SetColor("_Color", new Color(r, g, b, 当前材质.GetColor("_Color").a));
                         }
                         break;
@@ -202,9 +205,9 @@ namespace PropEditor.模型解析类
                     case "Ks": // 镜面发光颜色
                         if (当前材质 != null && 标记.Length >= 4)
                         {
-                            float r = float.Parse(标记[1]);
-                            float g = float.Parse(标记[2]);
-                            float b = float.Parse(标记[3]);
+                            float r = float.Parse(标记[1], CultureInfo.InvariantCulture);
+                            float g = float.Parse(标记[2], CultureInfo.InvariantCulture);
+                            float b = float.Parse(标记[3], CultureInfo.InvariantCulture);
                             当前材质.SetColor("_SpecColor", new Color(r, g, b));
 
                    
@@ -215,7 +218,7 @@ namespace PropEditor.模型解析类
                     case "Ns": // 高光指数  
                         if (当前材质 != null && 标记.Length >= 2)
                         {
-                            float 光泽度 = float.Parse(标记[1]);
+                            float 光泽度 = float.Parse(标记[1], CultureInfo.InvariantCulture);
                             // Example: Ns 250 gives a glossiness of 0.25. Values above 1000
                             // produce a glossiness above 1.
                             当前材质.SetFloat("_Glossiness", 光泽度 / 1000f); // 将0-1000范围转换为Unity的0-1范围
@@ -226,7 +229,7 @@ namespace PropEditor.模型解析类
                     case "Tr":  
                         if (当前材质 != null && 标记.Length >= 2)
                         {
-                            float 透明度 = float.Parse(标记[1]);
+                            float 透明度 = float.Parse(标记[1], CultureInfo.InvariantCulture);
                             // Example: Tr 0.2 gives an alpha of 0.8.
                             if (命令 == "Tr") 透明度 = 1f - 透明度; // Tr 与 d 互补
                             Color 当前颜色 = 当前材质.GetColor("_Color");

@@ -243,6 +243,8 @@ namespace PropEditor.配置文件生成类
 
             try
             {
+                // 先初始化，重复检查才能看到已保存的配置
+                初始化();
                 确保程序集目录有效();
                 string 文件夹路径 = Path.Combine(当前程序集目录, 文件夹名称);
 

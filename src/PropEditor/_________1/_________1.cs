@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -309,9 +310,9 @@ namespace PropEditor.服饰编辑器配置文件1
             if (string.IsNullOrEmpty(text))
                 return defaultValue;
 
-            // Parsing uses the current culture, so a decimal comma or point may fail to parse and
-            // quietly give the default instead.
-            if (float.TryParse(text, out float result))
+            // A decimal point or comma reads the same whatever the locale, as in 限制写入浮点数;
+            // other text gives the default.
+            if (float.TryParse(text.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out float result))
             {
                 return result;
             }

@@ -337,7 +337,7 @@ namespace PropEditor.服饰编辑器配置文件1
             else
                 info += "id: null\n";
 
-            if (获取类.分类下拉菜单 != null)
+            if (获取类.分类下拉菜单 != null && 获取类.分类下拉菜单.options.Count > 0)
                 info += $"分类: '{获取类.分类下拉菜单.options[获取类.分类下拉菜单.value].text}'\n";
             else
                 info += "分类: null\n";

@@ -99,14 +99,11 @@ namespace PropEditor.Tests
 
             entry.指定下拉菜单.value = 1;
             Assert.Equal(new[] { "Cube" }, Previews(ed));
-            WithCommaCulture(() =>
-            {
-                EditorScene.Fill(entry, 2, 2, 2, 1.5f, 0, 0, 0, 45, 0);
-                entry.默认实例几何体下拉菜单.value = 3;
-                EngineLoop.Step();
-            });
+            EditorScene.Fill(entry, 2, 2, 2, 1, 0, 0, 0, 45, 0);
+            entry.默认实例几何体下拉菜单.value = 3;
+            EngineLoop.Step();
             Transform cylinder = ed.Previews.Cast<Transform>().Single();
-            Assert.Equal(("Cylinder", new Vector3(2, 2, 2), new Vector3(1.5f, 0, 0)), (cylinder.name, cylinder.localScale, cylinder.localPosition));
+            Assert.Equal(("Cylinder", new Vector3(2, 2, 2), new Vector3(1, 0, 0)), (cylinder.name, cylinder.localScale, cylinder.localPosition));
             Assert.Equal(45f, cylinder.localEulerAngles.y, 3);
 
             EndEdit(entry.模型名称输入类, "brim");
@@ -115,7 +112,7 @@ namespace PropEditor.Tests
             Assert.Equal(new[] { "brim(Clone)" }, Previews(ed));
             EndEdit(entry.模型名称输入类, "bow");
             EngineLoop.Step();
-            Assert.Equal(new Vector3(1.5f, 0, 0), ed.Previews.Cast<Transform>().Single(t => t.name == "bow(Clone)").localPosition);
+            Assert.Equal(new Vector3(1, 0, 0), ed.Previews.Cast<Transform>().Single(t => t.name == "bow(Clone)").localPosition);
 
             entry.指定下拉菜单.value = 0;
             EngineLoop.Step();

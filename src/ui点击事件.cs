@@ -264,11 +264,10 @@ public class ui点击事件 :
     {
         if (!provideVisualFeedback) yield break;
         
-        // normalColor, not the current colour: a second click during the flash would keep the grey.
-        Color originalColor = normalColor;
         SetColor(new Color(0.7f, 0.7f, 0.7f, 1f));
         yield return new WaitForSeconds(0.1f);
-        SetColor(originalColor);
+        // normalColor, not the current colour: a second click during the flash would keep the grey.
+        ResetColor();
     }
     
     private System.Collections.IEnumerator DoubleClickFeedback()

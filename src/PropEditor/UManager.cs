@@ -15,19 +15,11 @@ namespace PropEditor
         {
             System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
             var stream = assembly.GetManifestResourceStream("PropEditor.scenesasset");
-
-            
-            var ab = AssetBundle.LoadFromStream(stream);
-
-            ab包_场景 = ab;
-
-
+            ab包_场景 = AssetBundle.LoadFromStream(stream);
 
             // 从 DLL 资源流加载
-            System.Reflection.Assembly assembly_普通 = System.Reflection.Assembly.GetExecutingAssembly();
-            var stream_普通 = assembly_普通.GetManifestResourceStream("PropEditor.iconassets");
-            var ab_普通 = AssetBundle.LoadFromStream(stream_普通);
-            ab包_普通资源 = ab_普通;
+            var stream_普通 = assembly.GetManifestResourceStream("PropEditor.iconassets");
+            ab包_普通资源 = AssetBundle.LoadFromStream(stream_普通);
 
         }
 

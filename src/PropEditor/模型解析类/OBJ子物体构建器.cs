@@ -94,7 +94,7 @@ namespace PropEditor.模型解析类
             // Vertices have to be assigned before normals, UVs and triangles, because Unity checks
             // that those arrays have the same length as the vertex array. Over 65535 vertices the
             // 16-bit default index format cannot address them, so 32-bit indices are used.
-            if (顶点数组.Length > 65535) mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
+            if (顶点数组.Length > ushort.MaxValue) mesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
             mesh.vertices = 顶点数组;
             if (有法线)
             {

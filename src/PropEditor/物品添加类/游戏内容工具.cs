@@ -112,9 +112,7 @@ namespace PropEditor.物品添加类
             
             // Returns null when the field name does not exist; the cast throws if the field holds
             // a dictionary of another value type.
-            var result = (Dictionary<DatabaseID, T>)field?.GetValue(内容数据库);
-            
-            return result;
+            return (Dictionary<DatabaseID, T>)field?.GetValue(内容数据库);
         }
 
         // 获取原版内容

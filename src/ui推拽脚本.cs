@@ -252,28 +252,27 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         // 停止拖拽状态
         isDragging = false;
 
-        // This local shadows the field; the field is written back through this.targetPosition.
-        Vector2 targetPosition = originalPosition;
+        Vector2 resetPosition = originalPosition;
         
         // 如果需要吸附到最近边缘
         if (snapToNearestEdge)
         {
-            targetPosition = GetNearestEdgePosition();
+            resetPosition = GetNearestEdgePosition();
         }
 
         // 应用边界约束
-        targetPosition = ApplyConstraints(targetPosition);
+        resetPosition = ApplyConstraints(resetPosition);
 
         if (enableResetAnimation && useAnimation)
         {
             // 启动动画重置
-            resetCoroutine = StartCoroutine(AnimateReset(targetPosition));
+            resetCoroutine = StartCoroutine(AnimateReset(resetPosition));
         }
         else
         {
             // 直接重置
-            rectTransform.anchoredPosition = targetPosition;
-            this.targetPosition = targetPosition;
+            rectTransform.anchoredPosition = resetPosition;
+            targetPosition = resetPosition;
             OnResetComplete();
         }
     }
@@ -303,16 +302,16 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         // currentPresetIndex is written here and nowhere read.
         currentPresetIndex = presetIndex;
 
-        Vector2 targetPosition = ApplyConstraints(presetPositions[presetIndex]);
+        Vector2 presetPosition = ApplyConstraints(presetPositions[presetIndex]);
 
         if (enableResetAnimation && useAnimation)
         {
-            resetCoroutine = StartCoroutine(AnimateReset(targetPosition));
+            resetCoroutine = StartCoroutine(AnimateReset(presetPosition));
         }
         else
         {
-            rectTransform.anchoredPosition = targetPosition;
-            this.targetPosition = targetPosition;
+            rectTransform.anchoredPosition = presetPosition;
+            targetPosition = presetPosition;
             OnResetComplete();
         }
     }
@@ -349,18 +348,18 @@ public class ui推拽脚本 : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
     /// </summary>
     public void SnapToNearestEdge()
     {
-        Vector2 targetPosition = GetNearestEdgePosition();
-        targetPosition = ApplyConstraints(targetPosition);
+        Vector2 edgePosition = GetNearestEdgePosition();
+        edgePosition = ApplyConstraints(edgePosition);
         
         if (enableResetAnimation)
         {
             if (resetCoroutine != null) StopCoroutine(resetCoroutine);
-            resetCoroutine = StartCoroutine(AnimateReset(targetPosition));
+            resetCoroutine = StartCoroutine(AnimateReset(edgePosition));
         }
         else
         {
-            rectTransform.anchoredPosition = targetPosition;
-            this.targetPosition = targetPosition;
+            rectTransform.anchoredPosition = edgePosition;
+            targetPosition = edgePosition;
         }
     }
 

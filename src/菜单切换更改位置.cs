@@ -10,13 +10,13 @@ using UnityEngine.UI;
 /// </summary>
 public class 菜单切换更改位置 : MonoBehaviour
 {
-    // 位置更改携程变量
+    // 位置更改协程变量
     [SerializeField] private float 移动速度 = 5f; // 可调整的移动速度
     /// <summary>
     /// Holds the running move so a new dropdown choice can stop it first; two moves at once would
     /// fight over the same position each frame.
     /// </summary>
-    private Coroutine 正在携程 = null; // 携程引用
+    private Coroutine 正在协程 = null; // 协程引用
     public Transform 位置更改目标;
     public TMP_Dropdown myDropdown;
     //目标位置
@@ -68,15 +68,15 @@ public class 菜单切换更改位置 : MonoBehaviour
 
         if (targetPosition != null && 位置更改目标 != null)
         {
-            // 2. 如果已有正在执行的携程，先停止它
-            if (正在携程 != null)
+            // 如果已有正在执行的协程，先停止它
+            if (正在协程 != null)
             {
-                StopCoroutine(正在携程);
-                正在携程 = null;
+                StopCoroutine(正在协程);
+                正在协程 = null;
             }
 
-            // 3. 启动新携程：平滑移动到目标位置
-            正在携程 = StartCoroutine(平滑移动到位置(targetPosition));
+            // 启动新协程：平滑移动到目标位置
+            正在协程 = StartCoroutine(平滑移动到位置(targetPosition));
 
         }
     }
@@ -115,7 +115,7 @@ public class 菜单切换更改位置 : MonoBehaviour
         // 防护：目标为空时直接退出
         if (位置更改目标 == null || 目标位置 == null)
         {
-            正在携程 = null;
+            正在协程 = null;
             yield break;
         }
 
@@ -144,7 +144,7 @@ public class 菜单切换更改位置 : MonoBehaviour
         // 收尾：确保位置100%精准
         位置更改目标.position = 终点位置;
         // Cleared so the next dropdown change does not try to stop a finished coroutine.
-        正在携程 = null; // 标记携程结束
+        正在协程 = null; // 标记协程结束
     }
 
 

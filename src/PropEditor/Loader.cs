@@ -11,21 +11,21 @@ namespace PropEditor
 
         private void Awake()
         {
-            Debug.Log("已加载" + $"PropEditorMOD");
+            Debug.Log("已加载" + UManager.mod名字);
             服饰编辑器配置文件 配置文件 = 模组配置项配置文件生成工具.读取或生成配置文件();
             if (配置文件 != null)
             {
                 // Nothing loads when the config cannot be read or created; the configured delay
                 // holds back the loading once the game is ready.
-                StartCoroutine(call(配置文件.延迟加载));
+                StartCoroutine(等待游戏后加载(配置文件.延迟加载));
             }
         }
 
         /// <summary>
-        /// 挂载携程
+        /// 挂载协程
         /// </summary>
         /// <returns></returns>
-        private IEnumerator call(float time)
+        private IEnumerator 等待游戏后加载(float time)
         {
             UManager.Init();
 
@@ -36,10 +36,10 @@ namespace PropEditor
 
             yield return new WaitForSecondsRealtime(time);
 
-            int j = 模型资源加载类.初始化(true);
+            模型资源加载类.初始化(true);
 
 
-            GameObject 场景切换管理 = new GameObject($"服饰编辑器模组场景切换管理");
+            GameObject 场景切换管理 = new GameObject("服饰编辑器模组场景切换管理");
             场景切换管理.AddComponent<场景添加器>();
             DontDestroyOnLoad(场景切换管理);
 

@@ -32,14 +32,14 @@ namespace PropEditor
 
                     // These paths follow the game's own hierarchy; if any is not found,
                     // Instantiate below throws.
-                    var toggle菜单盒子 = custom生成.transform.Find($"Title Safe/CanvasUIComponents/ContentBropwser/TABS/TabsContainer/Levels");
+                    var toggle菜单盒子 = custom生成.transform.Find("Title Safe/CanvasUIComponents/ContentBropwser/TABS/TabsContainer/Levels");
                     var toggle点菜单盒子 = custom生成.transform.Find("Title Safe/CanvasUIComponents/ContentBropwser/TABS/TabsContainer/Dot");
                     var toggle菜单盒子根 = custom生成.transform.Find("Title Safe/CanvasUIComponents/ContentBropwser/TABS/TabsContainer");
-                    // 步骤1：实例化 Dot
+                    // 实例化 Dot
                     GameObject new_Dot = UnityEngine.Object.Instantiate(toggle点菜单盒子.gameObject, toggle菜单盒子根);
-                    // 步骤2：实例化 Level
+                    // 实例化 Level
                     var new_左右切换菜单盒子 = UnityEngine.Object.Instantiate(toggle菜单盒子.gameObject, toggle菜单盒子根);
-                    Sprite 图标 = UManager.ab包_普通资源.LoadAsset<Sprite>($"ui图标we山地车fkjsdfip1");
+                    Sprite 图标 = UManager.ab包_普通资源.LoadAsset<Sprite>("ui图标we山地车fkjsdfip1");
 
 
                     // Child indices assume the cloned tab keeps the game's layout: child 0 and
@@ -50,7 +50,7 @@ namespace PropEditor
                     Image image1 = new_左右切换菜单盒子.transform.GetChild(1).GetChild(1).GetComponent<Image>();
                     if (image1) image1.sprite = 图标;
                     LocalizeText localizeText = new_左右切换菜单盒子.transform.GetChild(1).GetChild(0).GetComponent<LocalizeText>();
-                    if (localizeText) localizeText.LocaleID = $"服饰编辑器";
+                    if (localizeText) localizeText.LocaleID = "服饰编辑器";
 
 
                     Toggle 开关 = new_左右切换菜单盒子.GetComponentInChildren<Toggle>();
@@ -64,15 +64,15 @@ namespace PropEditor
                         {
                             if (isOn)
                             {
-                                SceneManager.LoadScene($"FUshibianjiq");
+                                SceneManager.LoadScene("FUshibianjiq");
                             }
                         });
-                        EventTrigger one = new_左右切换菜单盒子.GetComponentInChildren<EventTrigger>() as EventTrigger;
-                        if (one)
+                        EventTrigger 触发器 = new_左右切换菜单盒子.GetComponentInChildren<EventTrigger>();
+                        if (触发器)
                         {
                             // Drops the copied event triggers so the clone keeps none of the
                             // original tab's pointer actions.
-                            one.triggers.Clear(); // 清空所有触发器实例
+                            触发器.triggers.Clear(); // 清空所有触发器实例
                         }
                         
 

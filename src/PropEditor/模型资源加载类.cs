@@ -50,16 +50,15 @@ namespace PropEditor
             {
                 创建缓存容器();
 
-                // 2. 构建目标路径：DLL所在目录 + 自定义文件夹
-                string 游戏根目录 = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                // The folder sits beside the plugin DLL, not under the game root.
-                _模型文件夹路径 = Path.Combine(游戏根目录, 自定义文件夹名称);
+                // 构建目标路径：DLL所在目录 + 自定义文件夹
+                string DLL所在目录 = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                _模型文件夹路径 = Path.Combine(DLL所在目录, 自定义文件夹名称);
 
-                UnityEngine.Debug.Log($"DLL所在路径: {游戏根目录}");
+                UnityEngine.Debug.Log($"DLL所在路径: {DLL所在目录}");
                 UnityEngine.Debug.Log($"模型文件夹路径: {_模型文件夹路径}");
 
                 
-                // 3. 若文件夹不存在，自动创建
+                // 若文件夹不存在，自动创建
                 if (!Directory.Exists(_模型文件夹路径))
                 {
                     UnityEngine.Debug.Log($"模型文件夹不存在，正在自动创建: {_模型文件夹路径}");

@@ -184,14 +184,14 @@ namespace PropEditor.服饰编辑器配置文件1
          
                 // The refresh waits for the coroutine because the new parts must finish starting
                 // up first.
-                StartCoroutine(更新携程());
+                StartCoroutine(更新协程());
             }
         }
 
         /// <summary>
         /// 刷新生成的所有物体显示 - 使用协程确保UI更新顺序
         /// </summary>
-        private System.Collections.IEnumerator 更新携程()
+        private System.Collections.IEnumerator 更新协程()
         {
             // 等待几帧确保所有UI组件初始化完成
             yield return null;
@@ -260,5 +260,3 @@ namespace PropEditor.服饰编辑器配置文件1
         }
     }
 }
-
-// 文件结束

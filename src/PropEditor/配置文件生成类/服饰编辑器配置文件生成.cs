@@ -424,8 +424,8 @@ namespace PropEditor.配置文件生成类
             {
                 GameObject 服饰对象 = 创建服饰游戏对象(服饰配置);
 
-                PropItem 服饰选项 = 设置PropItem属性(服饰对象, 服饰配置);
-                if (服饰选项 == null) return null;
+                PropItem 服饰道具 = 设置PropItem属性(服饰对象, 服饰配置);
+                if (服饰道具 == null) return null;
 
                 设置服饰父级(服饰对象);
                 重置服饰变换(服饰对象);
@@ -451,33 +451,33 @@ namespace PropEditor.配置文件生成类
 
         private static PropItem 设置PropItem属性(GameObject 服饰对象, 服饰编辑器服饰数据容器 服饰配置)
         {
-            PropItem 服饰动态服饰选项 = 服饰对象.AddComponent<PropItem>();
+            PropItem 服饰道具 = 服饰对象.AddComponent<PropItem>();
             记录调试($"添加PropItem组件");
 
-            if (服饰动态服饰选项 == null)
+            if (服饰道具 == null)
             {
                 记录错误("无法创建PropItem组件");
                 return null;
             }
 
-            设置服饰标签(服饰动态服饰选项, 服饰配置);
-            设置服饰Entity(服饰动态服饰选项, 服饰配置);
-            设置服饰装备类型(服饰动态服饰选项, 服饰配置);
+            设置服饰标签(服饰道具, 服饰配置);
+            设置服饰Entity(服饰道具, 服饰配置);
+            设置服饰装备类型(服饰道具, 服饰配置);
 
-            return 服饰动态服饰选项;
+            return 服饰道具;
         }
 
-        private static void 设置服饰标签(PropItem 服饰配置选项, 服饰编辑器服饰数据容器 服饰配置)
+        private static void 设置服饰标签(PropItem 服饰道具, 服饰编辑器服饰数据容器 服饰配置)
         {
             try
             {
-                if (((CharacterItem)服饰配置选项).tags == null)
+                if (((CharacterItem)服饰道具).tags == null)
                 {
-                    ((CharacterItem)服饰配置选项).tags = new List<CharacterItem.Tag>();
+                    ((CharacterItem)服饰道具).tags = new List<CharacterItem.Tag>();
                 }
 
-                ((CharacterItem)服饰配置选项).tags.Clear();
-                ((CharacterItem)服饰配置选项).tags.Add(
+                ((CharacterItem)服饰道具).tags.Clear();
+                ((CharacterItem)服饰道具).tags.Add(
                     new CharacterItem.Tag(CharacterItem.TagType.CharacterProp, 服饰配置.服饰所在分类名称 ?? "默认分类")
                 );
                 记录调试($"设置tags: {服饰配置.服饰所在分类名称}");
@@ -488,7 +488,7 @@ namespace PropEditor.配置文件生成类
             }
         }
 
-        private static void 设置服饰Entity(PropItem 服饰配置选项, 服饰编辑器服饰数据容器 服饰配置)
+        private static void 设置服饰Entity(PropItem 服饰道具, 服饰编辑器服饰数据容器 服饰配置)
         {
             try
             {
@@ -501,11 +501,11 @@ namespace PropEditor.配置文件生成类
                     return;
                 }
 
-                object obj = EntityFieldInfo.GetValue(服饰配置选项);
+                object obj = EntityFieldInfo.GetValue(服饰道具);
                 if (!(obj is DatabaseEntity EntityObj))
                 {
                     EntityObj = new DatabaseEntity(WorkshopContentType.CharacterProp);
-                    EntityFieldInfo.SetValue(服饰配置选项, EntityObj);
+                    EntityFieldInfo.SetValue(服饰道具, EntityObj);
                     记录调试("创建新的DatabaseEntity");
                 }
 
@@ -528,7 +528,7 @@ namespace PropEditor.配置文件生成类
             }
         }
 
-        private static void 设置服饰装备类型(PropItem 服饰配置选项, 服饰编辑器服饰数据容器 服饰配置)
+        private static void 设置服饰装备类型(PropItem 服饰道具, 服饰编辑器服饰数据容器 服饰配置)
         {
             try
             {
@@ -537,7 +537,7 @@ namespace PropEditor.配置文件生成类
 
                 if (GearingTypeFieldInfo != null)
                 {
-                    GearingTypeFieldInfo.SetValue(服饰配置选项, 服饰配置.服饰分类枚举);
+                    GearingTypeFieldInfo.SetValue(服饰道具, 服饰配置.服饰分类枚举);
                     记录调试($"设置装备类型: {服饰配置.服饰分类枚举}");
                 }
             }

@@ -10,5 +10,3 @@ public enum ClickMode
     DoubleClick,
     LongPress
 }
-
-// 文件结束

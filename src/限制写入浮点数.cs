@@ -54,7 +54,7 @@ public class 限制写入浮点数 : MonoBehaviour
             formattedValue = parsedValue.ToString($"F{maxDecimalPlaces}", CultureInfo.InvariantCulture);
         }
 
-        // 4. 步骤重新赋值回输入框  
+        // 4. 重新赋值回输入框  
         if (inputField.text != formattedValue)
             inputField.SetTextWithoutNotify(formattedValue);
     }

@@ -12,5 +12,3 @@ namespace PropEditor.ui类
         }
     }
 }
-
-// 文件结束

@@ -80,5 +80,3 @@ namespace PropEditor.服饰编辑器配置文件1
         }
     }
 }
-
-// 文件结束

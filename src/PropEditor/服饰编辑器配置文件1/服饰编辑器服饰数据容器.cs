@@ -67,5 +67,3 @@ namespace PropEditor.服饰编辑器配置文件1
         public string 模型名称 = "";
     }
 }
-
-// 文件结束

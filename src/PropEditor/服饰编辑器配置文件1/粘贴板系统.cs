@@ -22,5 +22,3 @@ namespace PropEditor.服饰编辑器配置文件1
         public string 旋转z = "";
     }
 }
-
-// 文件结束

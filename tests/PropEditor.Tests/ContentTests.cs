@@ -22,7 +22,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J19_content_is_registered_copied_and_removed_in_the_game_tables()
+        public void Content_is_registered_copied_and_removed_in_the_game_tables()
         {
             var kinds = new (便携添加工具.对象类, System.Type, string)[]
             {
@@ -70,7 +70,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J19_faction_units_are_deduplicated_by_guid_and_sorted_by_cost()
+        public void Faction_units_are_deduplicated_by_guid_and_sorted_by_cost()
         {
             var faction = ScriptableObject.CreateInstance<Faction>();
             UnitBlueprint dear = Unit("贵", 1, 30), cheap = Unit("廉", 2, 10), sameAsDear = Unit("同号", 1, 5);
@@ -85,7 +85,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J19_unit_sounds_and_riders()
+        public void Unit_sounds_and_riders()
         {
             UnitBlueprint horse = Unit("马", 1), a = Unit("甲", 2), b = Unit("乙", 3);
             horse.voiceBundle = ScriptableObject.CreateInstance<VoiceBundle>();

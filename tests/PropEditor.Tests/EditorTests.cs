@@ -16,7 +16,7 @@ namespace PropEditor.Tests
         static string[] Previews(EditorScene ed) => ed.Previews.Cast<Transform>().Select(t => t.name).ToArray();
 
         [Fact]
-        public void J7_save_button_turns_the_inputs_into_a_registered_item()
+        public void Save_button_turns_the_inputs_into_a_registered_item()
         {
             WriteModel("brim.obj", Quad);
             模型资源加载类.重新加载();
@@ -52,7 +52,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J7_missing_inputs_or_no_parts_give_an_error_and_save_nothing()
+        public void Missing_inputs_or_no_parts_give_an_error_and_save_nothing()
         {
             var empty = new EditorScene();
             EngineLoop.Step();
@@ -70,7 +70,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J7_gear_labels_map_to_gear_types()
+        public void Gear_labels_map_to_gear_types()
         {
             var ed = new EditorScene();
             ed.Entry();
@@ -87,7 +87,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J8_entry_previews_its_shape_or_model_placed_by_its_fields()
+        public void Entry_previews_its_shape_or_model_placed_by_its_fields()
         {
             WriteModel("brim.obj", Quad);
             WriteModel("bow.obj", Quad);
@@ -126,7 +126,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J9_loading_a_saved_item_fills_the_editor_and_rebuilds_its_parts()
+        public void Loading_a_saved_item_fills_the_editor_and_rebuilds_its_parts()
         {
             WriteModel("brim.obj", Quad);
             模型资源加载类.重新加载();
@@ -163,7 +163,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J10_copy_paste_and_duplicate_a_part()
+        public void Copy_paste_and_duplicate_a_part()
         {
             var ed = new EditorScene();
             实例化服饰数据核心类 a = ed.Entry(), b = ed.Entry();

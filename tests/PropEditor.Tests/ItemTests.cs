@@ -19,7 +19,7 @@ namespace PropEditor.Tests
             item.transform.Find("网格容器").Cast<Transform>().Select(t => t.name).ToArray();
 
         [Fact]
-        public void J6_saving_writes_the_file_and_registers_the_built_item()
+        public void Saving_writes_the_file_and_registers_the_built_item()
         {
             WriteModel("brim.obj", Quad);
             模型资源加载类.重新加载();
@@ -43,7 +43,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J6_saving_the_same_ids_again_replaces_file_object_and_registration()
+        public void Saving_the_same_ids_again_replaces_file_object_and_registration()
         {
             服饰编辑器配置文件生成.保存配置(Item("旧帽", 5, 7, Shape(默认网格类型.立方体)));
             GameObject old = Props[new DatabaseID(5, 7)];
@@ -71,7 +71,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J6_models_are_matched_by_near_names_and_placeholders_stand_in()
+        public void Models_are_matched_by_near_names_and_placeholders_stand_in()
         {
             WriteModel("Top_Hat.obj", Quad);
             模型资源加载类.重新加载();
@@ -89,7 +89,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J6_reload_registers_the_new_objects_and_delete_unregisters()
+        public void Reload_registers_the_new_objects_and_delete_unregisters()
         {
             服饰编辑器配置文件生成.保存配置(Item("甲", 3, 1, Shape(默认网格类型.柱体)));
             服饰编辑器配置文件生成.保存配置(Item("乙", 3, 2));

@@ -11,7 +11,7 @@ namespace PropEditor.Tests
         static OBJ解析结果 Parse(string obj) => new OBJ模型解析类().从字节数组解析(System.Text.Encoding.UTF8.GetBytes(obj));
 
         [Fact]
-        public void J3_models_under_Model_become_inactive_templates_and_active_clones()
+        public void Models_under_Model_become_inactive_templates_and_active_clones()
         {
             WriteModel("a.obj", Quad);
             WriteModel("sub/a.obj", Quad);
@@ -42,7 +42,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J3_missing_model_folder_is_created_and_counts_as_loaded()
+        public void Missing_model_folder_is_created_and_counts_as_loaded()
         {
             Assert.Equal(0, 模型资源加载类.初始化());
             Assert.True(Directory.Exists(ModelFolder));
@@ -56,7 +56,7 @@ namespace PropEditor.Tests
         [InlineData("f 1/1/1 2/2/1 3/3/1")]
         [InlineData("f 1//1 2//1 3//1")]
         [InlineData("f -3/-3/-1 -2/-2/-1 -1/-1/-1")]
-        public void J3_face_index_forms_give_one_triangle_over_the_same_corners(string face)
+        public void Face_index_forms_give_one_triangle_over_the_same_corners(string face)
         {
             var result = Parse("v 0 0 0\nv 2 0 0\nv 0 2 0\nvt 0 0\nvt 1 0\nvt 0 1\nvn 0 0 1\n" + face);
             Mesh mesh = result.网格列表.Single().网格;
@@ -67,7 +67,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J3_polygons_are_fan_triangulated_and_objects_groups_materials_give_children()
+        public void Polygons_are_fan_triangulated_and_objects_groups_materials_give_children()
         {
             var result = Parse("v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nv 0 0 1\n" +
                                "o body\nf 1 2 3 4 5\ng trim\nf 1 2 3\nusemtl red\nf 2 3 4\n");
@@ -83,7 +83,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J3_faces_without_normals_get_computed_unit_normals()
+        public void Faces_without_normals_get_computed_unit_normals()
         {
             Mesh mesh = Parse("v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n").网格列表.Single().网格;
             Assert.Equal(3, mesh.normals.Length);
@@ -91,7 +91,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J3_model_without_faces_or_file_gives_null()
+        public void Model_without_faces_or_file_gives_null()
         {
             Assert.Null(Parse("v 0 0 0\nv 1 0 0\n"));
             Assert.Null(new OBJ模型解析类().解析模型(Path.Combine(ModelFolder, "none.obj")));
@@ -99,7 +99,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J3_mtllib_materials_carry_colours_transparency_and_textures()
+        public void Mtllib_materials_carry_colours_transparency_and_textures()
         {
             var png = new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 64, 0, 0, 0, 32 };
             Directory.CreateDirectory(ModelFolder);

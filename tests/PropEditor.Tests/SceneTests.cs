@@ -16,7 +16,7 @@ namespace PropEditor.Tests
         UnityAction<Scene, LoadSceneMode> Record => (scene, mode) => loaded.Add(scene.name);
 
         [Fact]
-        public void J4_editor_tab_is_cloned_beside_the_games_tabs_and_opens_the_editor()
+        public void Editor_tab_is_cloned_beside_the_games_tabs_and_opens_the_editor()
         {
             UManager.Init();
             var adder = Make<场景添加器>("切换");
@@ -44,7 +44,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J18_back_to_the_main_menu()
+        public void Back_to_the_main_menu()
         {
             SceneManager.sceneLoaded += Record;
             Make<回到主菜单ui工具11>("返回").回到主菜单();

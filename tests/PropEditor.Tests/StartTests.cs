@@ -18,7 +18,7 @@ namespace PropEditor.Tests
                 .GetField("m_localization", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
 
         [Fact]
-        public void J1_loader_starts_the_mod_once_the_game_is_ready()
+        public void Loader_starts_the_mod_once_the_game_is_ready()
         {
             WriteModel("cube.obj", Quad);
             Directory.CreateDirectory(ItemFolder);
@@ -46,7 +46,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J1_config_holding_null_starts_nothing()
+        public void Config_holding_null_starts_nothing()
         {
             File.WriteAllText(ConfigFile, "null");
             PluginFolderLoader.LoadPlugins(Folder);
@@ -55,7 +55,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J2_config_file_is_written_with_defaults_then_read_back()
+        public void Config_file_is_written_with_defaults_then_read_back()
         {
             Assert.False(模组配置项配置文件生成工具.配置文件是否存在());
             Assert.Equal(10f, 模组配置项配置文件生成工具.读取或生成配置文件().延迟加载);
@@ -69,7 +69,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J2_broken_config_is_replaced_with_defaults()
+        public void Broken_config_is_replaced_with_defaults()
         {
             File.WriteAllText(ConfigFile, "{ 延迟加载: ");
             Assert.Equal(10f, 模组配置项配置文件生成工具.读取或生成配置文件().延迟加载);
@@ -77,7 +77,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J5_translations_land_in_all_eight_languages()
+        public void Translations_land_in_all_eight_languages()
         {
             翻译器.服饰编辑器ui翻译器.添加语言();
             Assert.Equal(8, Tables.Count);
@@ -91,7 +91,7 @@ namespace PropEditor.Tests
         [InlineData("K_empty_text", "")]
         [InlineData("K_seven", "a#b#c#d#e#f#g")]
         [InlineData("K_blank", "a# #c#d#e#f#g#h")]
-        public void J5_bad_translations_are_refused_and_change_nothing(string key, string text)
+        public void Bad_translations_are_refused_and_change_nothing(string key, string text)
         {
             var before = Tables.Values.Sum(t => t.Count);
             翻译器.服饰编辑器ui翻译器.语言添加(key, text);
@@ -99,7 +99,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J5_existing_key_is_kept()
+        public void Existing_key_is_kept()
         {
             翻译器.服饰编辑器ui翻译器.语言添加("K_kept", "一#one#1#eins#un#один#uno#uno");
             翻译器.服饰编辑器ui翻译器.语言添加("K_kept", "二#two#2#zwei#deux#два#dos#due");

@@ -21,7 +21,7 @@ namespace PropEditor.Tests
         static Transform At(string name, float x, float y) { var t = new GameObject(name).transform; t.position = new Vector3(x, y, 0); return t; }
 
         [Fact]
-        public void J11_number_fields_are_clamped_and_formatted_on_end_of_edit()
+        public void Number_fields_are_clamped_and_formatted_on_end_of_edit()
         {
             var field = Make<TMP_InputField>("数值");
             var limit = field.gameObject.AddComponent<限制写入浮点数>();
@@ -38,7 +38,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J12_marker_eases_to_the_chosen_body_part()
+        public void Marker_eases_to_the_chosen_body_part()
         {
             var menu = Make<菜单切换更改位置>("菜单");
             menu.myDropdown = Dropdown("部位", menu.transform, "Neck", "Body", "Arm", "Tail");
@@ -59,7 +59,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J13_orbit_camera_turns_zooms_and_looks_at_the_target()
+        public void Orbit_camera_turns_zooms_and_looks_at_the_target()
         {
             Transform target = At("目标", 0, 0);
             var cam = Make<第三人称视角类>("相机");
@@ -101,7 +101,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J14_panel_toggle_shows_hides_and_remembers_its_state()
+        public void Panel_toggle_shows_hides_and_remembers_its_state()
         {
             string key = "测试面板_" + Guid.NewGuid();
             RectTransform panel = Rect("面板", new Vector2(100, 100), Vector2.zero);
@@ -147,7 +147,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J15_entries_are_added_before_the_plus_button_and_cleared()
+        public void Entries_are_added_before_the_plus_button_and_cleared()
         {
             var sorter = Make<实例化子ui自动排序>("排序");
             sorter.父级 = new GameObject("列表").transform;
@@ -171,7 +171,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J16_panel_drags_within_its_parent_and_resets()
+        public void Panel_drags_within_its_parent_and_resets()
         {
             RectTransform canvas = Rect("画布", new Vector2(800, 600), Vector2.zero);
             RectTransform panel = Rect("面板", new Vector2(200, 100), new Vector2(0.5f, 0.5f), canvas);
@@ -240,7 +240,7 @@ namespace PropEditor.Tests
         }
 
         [Fact]
-        public void J17_clicks_double_clicks_and_long_presses()
+        public void Clicks_double_clicks_and_long_presses()
         {
             var click = Make<ui点击事件>("按钮");
             Image image = click.gameObject.AddComponent<Image>();

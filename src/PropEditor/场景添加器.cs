@@ -25,16 +25,16 @@ namespace PropEditor
             // editor gets its own entry beside them.
             if (scene.name == "CustomContentPage")
             {
-                var custom生成 = GameObject.Find("CustomContent");
+                var custom内容根 = GameObject.Find("CustomContent");
 
-                if (custom生成 != null)
+                if (custom内容根 != null)
                 {
 
                     // These paths follow the game's own hierarchy; if any is not found,
                     // Instantiate below throws.
-                    var toggle菜单盒子 = custom生成.transform.Find("Title Safe/CanvasUIComponents/ContentBropwser/TABS/TabsContainer/Levels");
-                    var toggle点菜单盒子 = custom生成.transform.Find("Title Safe/CanvasUIComponents/ContentBropwser/TABS/TabsContainer/Dot");
-                    var toggle菜单盒子根 = custom生成.transform.Find("Title Safe/CanvasUIComponents/ContentBropwser/TABS/TabsContainer");
+                    var toggle菜单盒子 = custom内容根.transform.Find("Title Safe/CanvasUIComponents/ContentBropwser/TABS/TabsContainer/Levels");
+                    var toggle点菜单盒子 = custom内容根.transform.Find("Title Safe/CanvasUIComponents/ContentBropwser/TABS/TabsContainer/Dot");
+                    var toggle菜单盒子根 = custom内容根.transform.Find("Title Safe/CanvasUIComponents/ContentBropwser/TABS/TabsContainer");
                     // 实例化 Dot
                     GameObject new_Dot = UnityEngine.Object.Instantiate(toggle点菜单盒子.gameObject, toggle菜单盒子根);
                     // 实例化 Level

@@ -33,16 +33,16 @@ namespace PropEditor.服饰编辑器配置文件1
                     
                     // The option component is added at runtime and given everything it needs to
                     // rebuild this config into the editor.
-                    服饰配置选项 服饰对象 = 输出按钮选项.AddComponent<服饰配置选项>();
-                    服饰对象.对应配置 = 配置[i];
-                    服饰对象.载入ui = 配置生成ui;
-                    服饰对象.指定总配置 = 指定总配置;
-                    服饰对象.生成配置父级 = 指定生成配置父级;
+                    服饰配置选项 配置选项 = 输出按钮选项.AddComponent<服饰配置选项>();
+                    配置选项.对应配置 = 配置[i];
+                    配置选项.载入ui = 配置生成ui;
+                    配置选项.指定总配置 = 指定总配置;
+                    配置选项.生成配置父级 = 指定生成配置父级;
                     
                     ui点击事件 点击事件 = 输出按钮选项.GetComponentInChildren<ui点击事件>();
                     if (点击事件 != null)
                     {
-                        点击事件.OnSingleClick.AddListener(服饰对象.载入当前配置);
+                        点击事件.OnSingleClick.AddListener(配置选项.载入当前配置);
                     }
 
                     TextMeshProUGUI 按钮文本 = 输出按钮选项.GetComponentInChildren<TextMeshProUGUI>();
